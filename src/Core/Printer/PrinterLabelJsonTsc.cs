@@ -590,7 +590,7 @@ namespace EvnoBex.Core.Printer
                     using (WebClient webClient = new WebClient())
                     using (MagickImage image = new MagickImage(webClient.DownloadData(url)))
                     {
-                        image.Scale(rectDots.Width, rectDots.Height);
+                        image.Scale((uint)rectDots.Width, (uint)rectDots.Height);
                         if (image.HasAlpha)
                         {
                             image.ColorAlpha(MagickColors.White);
@@ -644,7 +644,7 @@ namespace EvnoBex.Core.Printer
                     using (WebClient webClient = new WebClient())
                     using (MagickImage image = new MagickImage(webClient.DownloadData(url)))
                     {
-                        image.Scale(rectDots.Width, rectDots.Height);
+                        image.Scale((uint)rectDots.Width, (uint)rectDots.Height);
                         if (image.HasAlpha)
                         {
                             image.ColorAlpha(MagickColors.White);

@@ -12,6 +12,10 @@ namespace EvnoBex.Core.Printer
     /// </summary>
     public sealed class TscPrinterDriver : ITscPrinter
     {
+        public void Setup(string width, string height, string speed, string density, string sensor, string vertical, string offset)
+        {
+            TscLibDll.Setup(width, height, speed, density, sensor, vertical, offset);
+        }
     }
 
     /// <summary>
