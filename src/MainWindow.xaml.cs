@@ -109,8 +109,16 @@ namespace EvnoBex
 
         private void OpenFile(string path)
         {
-            SetupLabel(File.ReadAllText(path));
-            UpdateView();
+            // A file that cannot be read is reported, and the label already open stays.
+            try
+            {
+                SetupLabel(File.ReadAllText(path));
+                UpdateView();
+            }
+            catch (Exception exc)
+            {
+                MessageBox.Show(exc.ToString(), "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         private void SetupPrinter()

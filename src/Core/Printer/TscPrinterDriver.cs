@@ -44,10 +44,10 @@ namespace EvnoBex.Core.Printer
         public const string CONTENT_TEMPLATE_DISCOUNT_SUM = "discount_sum";
 
         /// <summary>
-        /// The same greedy pattern as JsonToPrinter; CONTENT_TEMPLATE_SYMBOL is the delimiter
+        /// The same lazy pattern as JsonToPrinter; CONTENT_TEMPLATE_SYMBOL is the delimiter
         /// character it is built around.
         /// </summary>
-        public const string CONTENT_TEMPLATE_PATTERN = "%.*%";
+        public const string CONTENT_TEMPLATE_PATTERN = "%.*?%";
         public const char CONTENT_TEMPLATE_SYMBOL = '%';
 
         #endregion

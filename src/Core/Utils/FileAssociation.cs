@@ -60,8 +60,8 @@ namespace EvnoBex.Core.Utils
             {
                 // The default value of the extension key names the ProgID, so it is written first;
                 // with an empty ProductName it is still written, but no ProgID key is made.
-                Registry.ClassesRoot.CreateSubKey(extension).SetValue(
-                    "", ProductName);
+                using RegistryKey extensionKey = Registry.ClassesRoot.CreateSubKey(extension);
+                extensionKey.SetValue("", ProductName);
 
                 if (!string.IsNullOrEmpty(ProductName))
                 {
@@ -74,14 +74,14 @@ namespace EvnoBex.Core.Utils
                     {
                         // The icon path is shortened so that paths with spaces do not need quoting
                         // in the registry value.
-                        key.CreateSubKey("DefaultIcon").SetValue(
-                            "", this.ToShortPathName(icon));
+                        using RegistryKey iconKey = key.CreateSubKey("DefaultIcon");
+                        iconKey.SetValue("", this.ToShortPathName(icon));
                     }
 
                     // The executable is shortened, but "%1" stays quoted, so a document path with
                     // spaces still arrives as one argument.
-                    key.CreateSubKey("Shell\\Open\\Command").SetValue(
-                        "", ToShortPathName(ExecutablePath) + " \"%1\"");
+                    using RegistryKey commandKey = key.CreateSubKey("Shell\\Open\\Command");
+                    commandKey.SetValue("", ToShortPathName(ExecutablePath) + " \"%1\"");
                 }
             }
         }
@@ -94,7 +94,8 @@ namespace EvnoBex.Core.Utils
         public bool IsAssociated(string extension)
         {
             // Only tests whether the extension key exists, not whether it points at ProductName.
-            return (Registry.ClassesRoot.OpenSubKey(extension, false) != null);
+            using RegistryKey key = Registry.ClassesRoot.OpenSubKey(extension, false);
+            return (key != null);
         }
 
         /// <summary>
@@ -103,11 +104,15 @@ namespace EvnoBex.Core.Utils
         /// <param name="extension">Extension.</param>
         public void Remove(string extension)
         {
-            // Remove association
-            Registry.ClassesRoot.DeleteSubKeyTree(extension);
+            // Remove association; a key that is missing is passed over.
+            Registry.ClassesRoot.DeleteSubKeyTree(extension, false);
             // Deletes the ProgID key as well as the extension key, so any other extension mapped
-            // to the same ProductName loses its open command too.
-            Registry.ClassesRoot.DeleteSubKeyTree(ProductName);
+            // to the same ProductName loses its open command too. An empty ProductName has no
+            // ProgID key, as in Associate.
+            if (!string.IsNullOrEmpty(ProductName))
+            {
+                Registry.ClassesRoot.DeleteSubKeyTree(ProductName, false);
+            }
         }
 
         private string ToShortPathName(string longName)

@@ -32,10 +32,10 @@ namespace EvnoBex.Core.Utils
         public const string CONTENT_TEMPLATE_PRICE_INT = "price_int";
 
         /// <summary>
-        /// Greedy pattern: in "%a% x %b%" it matches from the first % to the last, so the whole
-        /// span is taken as one variable name.
+        /// Lazy pattern: in "%a% x %b%" it matches "%a%" first and "%b%" next, so each placeholder
+        /// is taken as its own variable name.
         /// </summary>
-        public const string CONTENT_TEMPLATE_PATTERN = "%.*%";
+        public const string CONTENT_TEMPLATE_PATTERN = "%.*?%";
 
         #endregion
 
@@ -82,48 +82,53 @@ namespace EvnoBex.Core.Utils
                 return;
 
             TscLibDll.OpenPort(printerName);
-            // Speed, density, sensor, gap and offset are fixed here, not taken from the label
-            // JSON.
-            TscLibDll.Setup(width, height, "1", "4", "0", "3", "0");
-            // Switches the printer to UTF-8 text before any content is sent.
-            TscLibDll.SendCommand("CODEPAGE UTF-8");
-            TscLibDll.ClearBuffer();
-
-            // One label is printed per product entry; null entries are skipped without printing
-            // anything.
-            for (int i = 0, n = tagsArray.Length(); i < n; i++)
+            try
             {
-                JSONObject? tag = tagsArray.OptJSONObject(i);
-                if (tag == null)
-                    continue;
-
-                // The buffer is cleared for each product so fields from the previous label do not
-                // carry over.
+                // Speed, density, sensor, gap and offset are fixed here, not taken from the label
+                // JSON.
+                TscLibDll.Setup(width, height, "1", "4", "0", "3", "0");
+                // Switches the printer to UTF-8 text before any content is sent.
+                TscLibDll.SendCommand("CODEPAGE UTF-8");
                 TscLibDll.ClearBuffer();
 
-                foreach (JSONObject content in contents)
+                // One label is printed per product entry; null entries are skipped without printing
+                // anything.
+                for (int i = 0, n = tagsArray.Length(); i < n; i++)
                 {
-                    // Only text content is printed; barcode and image entries are accepted but
-                    // produce no output.
-                    switch (content.OptString("type", ""))
+                    JSONObject? tag = tagsArray.OptJSONObject(i);
+                    if (tag == null)
+                        continue;
+
+                    // The buffer is cleared for each product so fields from the previous label do not
+                    // carry over.
+                    TscLibDll.ClearBuffer();
+
+                    foreach (JSONObject content in contents)
                     {
-                        case CONTENT_TYPE_NONE:
-                            break;
-                        case CONTENT_TYPE_TEXT:
-                            PrintContentTextTscLib(tag, content, sizeWidth, sizeHeight);
-                            break;
-                        case CONTENT_TYPE_BARCODE:
-                            break;
-                        case CONTENT_TYPE_IMAGE:
-                            break;
+                        // Only text content is printed; barcode and image entries are accepted but
+                        // produce no output.
+                        switch (content.OptString("type", ""))
+                        {
+                            case CONTENT_TYPE_NONE:
+                                break;
+                            case CONTENT_TYPE_TEXT:
+                                PrintContentTextTscLib(tag, content, sizeWidth, sizeHeight);
+                                break;
+                            case CONTENT_TYPE_BARCODE:
+                                break;
+                            case CONTENT_TYPE_IMAGE:
+                                break;
+                        }
                     }
+
+                    TscLibDll.PrintLabel("1", "1");
                 }
-
-                TscLibDll.PrintLabel("1", "1");
             }
-
-            // Not reached if a content parse throws, so an exception leaves the port open.
-            TscLibDll.ClosePort();
+            finally
+            {
+                // The port is closed even when a content parse throws.
+                TscLibDll.ClosePort();
+            }
         }
 
         #endregion
@@ -217,9 +222,9 @@ namespace EvnoBex.Core.Utils
             for (Match match; idx < template.Length &&
                 (match = Regex.Match(template.Substring(idx), CONTENT_TEMPLATE_PATTERN)).Success; template = prefix)
             {
-                // The text before the match is kept; the loop then restarts on the rebuilt
-                // template, so a replacement that itself holds a %...% pattern is expanded again.
-                prefix = match.Index > 0 ? template.Substring(0, idx + match.Index) : "";
+                // The text before the match is kept; the loop then goes on over the rebuilt
+                // template after the inserted text, so a replacement is not expanded again.
+                prefix = template.Substring(0, idx + match.Index);
                 string templateVar = match.Value.Substring(1, match.Value.Length - 2);
                 string replacement;
 
@@ -240,12 +245,13 @@ namespace EvnoBex.Core.Utils
                 }
 
                 prefix += replacement;
-                // Moves past the longer of the match and the replacement, so the scan resumes
-                // after the inserted text.
-                idx += match.Index + Math.Max(match.Value.Length, replacement.Length);
-                if (idx < template.Length)
+                // The text after the match is appended, and the scan resumes after the inserted
+                // text.
+                int matchEnd = idx + match.Index + match.Value.Length;
+                idx += match.Index + replacement.Length;
+                if (matchEnd < template.Length)
                 {
-                    prefix += template.Substring(idx);
+                    prefix += template.Substring(matchEnd);
                 }
             }
 

@@ -39,8 +39,10 @@ namespace EvnoBex.Core.Utils
 
                 for (int i = 0; i < text.Length; i++)
                 {
-                    // Throws KeyNotFoundException for a character that the font has no glyph for.
-                    ushort glyphIndex = glyphTypeface.CharacterToGlyphMap[text[i]];
+                    // A character that the font has no glyph for is measured by the FormattedText
+                    // path instead.
+                    if (!glyphTypeface.CharacterToGlyphMap.TryGetValue(text[i], out ushort glyphIndex))
+                        return MeasureTextSize(text, fontFamily, fontStyle, fontWeight, fontStretch, fontSize);
                     // Advance widths are in em units, so multiplying by fontSize gives
                     // device-independent units; for example 0.5 em at size 12 gives 6.
                     double charWidth = glyphTypeface.AdvanceWidths[glyphIndex] * fontSize;
