@@ -202,7 +202,7 @@ namespace EvnoBex
                     labelLabelSize.Content = "";
                 }
 
-                UpdateLabesCount(jObject.OptJSONArray("list"));
+                UpdateLabelsCount(jObject.OptJSONArray("list"));
             }
             catch (Exception exc)
             {
@@ -211,7 +211,7 @@ namespace EvnoBex
             }
         }
 
-        private void UpdateLabesCount(JSONArray products)
+        private void UpdateLabelsCount(JSONArray products)
         {
             // The counts are reset first, so a missing list leaves printing disabled.
             labelProductsCount.Content = "0";

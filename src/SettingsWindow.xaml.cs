@@ -27,7 +27,7 @@ namespace EvnoBex
         }
 
         /// <summary>
-        /// This also fires when SetupPrintes sets SelectedIndex, which saves the same name again.
+        /// This also fires when SetupPrinters sets SelectedIndex, which saves the same name again.
         /// </summary>
         private void ComboBoxPrinter_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -115,7 +115,7 @@ namespace EvnoBex
         {
             // Each step assigns controls whose change handlers save straight back, so opening the
             // window rewrites settings with their current values.
-            SetupPrintes();
+            SetupPrinters();
             SetupDpi();
             SetupPrintDirection();
             SetupGap();
@@ -123,7 +123,7 @@ namespace EvnoBex
             SetupDensity();
         }
 
-        private void SetupPrintes()
+        private void SetupPrinters()
         {
             comboBoxPrinter.Items.Clear();
 
