@@ -89,10 +89,10 @@ namespace EvnoBex
 
             if (attributes.Length > 0)
             {
-                AssemblyDescriptionAttribute titleAttribute = (AssemblyDescriptionAttribute)attributes[0];
-                if (titleAttribute.Description != "")
+                AssemblyDescriptionAttribute descriptionAttribute = (AssemblyDescriptionAttribute)attributes[0];
+                if (descriptionAttribute.Description != "")
                 {
-                    return titleAttribute.Description;
+                    return descriptionAttribute.Description;
                 }
             }
 
@@ -105,8 +105,8 @@ namespace EvnoBex
 
             if (attributes.Length > 0)
             {
-                AssemblyCopyrightAttribute titleAttribute = (AssemblyCopyrightAttribute)attributes[0];
-                return titleAttribute.Copyright;
+                AssemblyCopyrightAttribute copyrightAttribute = (AssemblyCopyrightAttribute)attributes[0];
+                return copyrightAttribute.Copyright;
             }
 
             return string.Empty;

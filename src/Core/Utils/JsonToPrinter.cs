@@ -191,29 +191,29 @@ namespace EvnoBex.Core.Utils
                 view.OptString("left", "0"), 
                 System.Globalization.CultureInfo.InvariantCulture);
 
-            double right = double.Parse(
+            double width = double.Parse(
                 view.OptString("width", "0"), 
                 System.Globalization.CultureInfo.InvariantCulture);
 
-            double bottom = double.Parse(
+            double height = double.Parse(
                 view.OptString("height", "0"), 
                 System.Globalization.CultureInfo.InvariantCulture);
 
             Console.WriteLine("PrintContentTextTscLib: 0: " +
                 top.ToString() + " " +
                 left.ToString() + " " +
-                bottom.ToString());
+                height.ToString());
 
             // Multiplies view units by 2.11 to get printer dots, for example left 100 gives posX
             // 211. The height is scaled the same way and used as the font height.
             int posX = (int)(left * 2.11);
             int posY = (int)(top * 2.11);
-            int moveFontY = (int)(bottom * 2.11);
+            int fontHeight = (int)(height * 2.11);
 
             Console.WriteLine("PrintContentTextTscLib: 1: " +
                 posX.ToString() + " " +
                 posY.ToString() + " " +
-                moveFontY.ToString());
+                fontHeight.ToString());
 
             string template = content.OptString("template", "");
 
@@ -260,7 +260,7 @@ namespace EvnoBex.Core.Utils
             // UTF-16 here means little-endian without a BOM, which is the byte layout
             // WindowsFontUnicode receives.
             byte[] unicodeText = Encoding.GetEncoding("utf-16").GetBytes(template);
-            _ = TscLibDll.WindowsFontUnicode(posX, posY, moveFontY,
+            _ = TscLibDll.WindowsFontUnicode(posX, posY, fontHeight,
                 0, 0, 0, "Arial", unicodeText);
 #pragma warning restore SYSLIB0001
 #pragma warning restore CS0675
