@@ -279,7 +279,7 @@ namespace EvnoBex.Core.Printer
                     // maxIndex is taken again on each pass, because each substitution changes the
                     // string length.
                     maxIndex = result.Length - 1;
-                    startIndex = result.IndexOf('%', startFrom);
+                    startIndex = result.IndexOf(CONTENT_TEMPLATE_SYMBOL, startFrom);
                     // A '%' in the last position cannot open a placeholder, so scanning stops
                     // there.
                     if (startIndex < 0 || startIndex >= maxIndex)
@@ -287,7 +287,7 @@ namespace EvnoBex.Core.Printer
                         continue;
                     }
                     startFrom = startIndex + 1;
-                    endIndex = result.IndexOf('%', startFrom);
+                    endIndex = result.IndexOf(CONTENT_TEMPLATE_SYMBOL, startFrom);
                     if (endIndex < 0)
                     {
                         continue;
@@ -409,7 +409,7 @@ namespace EvnoBex.Core.Printer
                 {
                     string linePrev = stringBuilder.ToString();
                     bool isLineEmpty = string.IsNullOrEmpty(linePrev);
-                    int textWidthBefore = (int) GetTextSizeInDots(isLineEmpty ? word : linePrev + ' ' + word, FONT_NAME, fontSize, coef, italic, bold).Width;
+                    int textWidthBefore = (int) GetTextSizeInDots(isLineEmpty ? word : linePrev + WORDS_SEPARATOR + word, FONT_NAME, fontSize, coef, italic, bold).Width;
                     if (textWidthBefore <= rectDots.Width)
                     {
                         if (!isLineEmpty)
@@ -680,8 +680,8 @@ namespace EvnoBex.Core.Printer
             {
                 // A frame is drawn only when all four sides are true. Any partial set draws
                 // nothing.
-                useBorders = borders.OptBoolean(ALIGN_LEFT, false)
-                    && borders.OptBoolean(ALIGN_RIGHT, false)
+                useBorders = borders.OptBoolean("left", false)
+                    && borders.OptBoolean("right", false)
                     && borders.OptBoolean("top", false)
                     && borders.OptBoolean("bottom", false);
             }
@@ -713,7 +713,7 @@ namespace EvnoBex.Core.Printer
             Rect rect = default(Rect);
             if (view != null)
             {
-                rect.X = view.OptDouble(ALIGN_LEFT, 0);
+                rect.X = view.OptDouble("left", 0);
                 rect.Y = view.OptDouble("top", 0);
                 rect.Width = view.OptDouble("width", 0);
                 rect.Height = view.OptDouble("height", 0);
