@@ -184,10 +184,9 @@ namespace EvnoBex.Core.Printer
             }
             // OrderBy is a stable sort, so items with equal zIndex keep their JSON order. A
             // missing zIndex counts as 0.
-            IList<JSONObject> orderedList = (IList<JSONObject>)list
+            return list
                 .OrderBy(o => o.OptJSONObject("content")?.OptJSONObject("style")?.OptInt("zIndex", 0) ?? 0)
                 .ToList();
-            return orderedList;
         }
 
         #region Content Text

@@ -1,9 +1,4 @@
 using EvnoBex.Core.Dll;
-using ImageMagick;
-using Newtonsoft.Json;
-using System.Collections.Concurrent;
-using System.Net.WebSockets;
-using System.Windows;
 
 namespace EvnoBex.Core.Printer
 {

@@ -1,14 +1,11 @@
 using EvnoBex.Core.Dll;
 using CSharpJSON;
-using ImageMagick;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Windows;
 
 namespace EvnoBex.Core.Utils
 {
@@ -163,12 +160,10 @@ namespace EvnoBex.Core.Utils
 
             // OrderBy is a stable sort, so entries with the same zIndex keep their JSON order;
             // later entries are drawn over earlier ones.
-            IList<JSONObject> sorted = contents.OrderBy(
+            return contents.OrderBy(
                 o => o.OptJSONObject("content")?
                     .OptJSONObject("style")?
                     .OptInt("zIndex", 0) ?? 0).ToList();
-
-            return sorted;
         }
 
         /// <summary>
@@ -255,15 +250,11 @@ namespace EvnoBex.Core.Utils
                 }
             }
 
-#pragma warning disable CS0675
-#pragma warning disable SYSLIB0001
             // UTF-16 here means little-endian without a BOM, which is the byte layout
             // WindowsFontUnicode receives.
             byte[] unicodeText = Encoding.GetEncoding("utf-16").GetBytes(template);
             _ = TscLibDll.WindowsFontUnicode(posX, posY, fontHeight,
                 0, 0, 0, "Arial", unicodeText);
-#pragma warning restore SYSLIB0001
-#pragma warning restore CS0675
         }
 
         #endregion
